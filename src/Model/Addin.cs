@@ -122,6 +122,9 @@ namespace CALVADOR.Plugin.Tools.Model
                     Directory.CreateDirectory(newFolderPath);
                 }
                 fileInfo.MoveTo(newFilePath);
+                // The listed add-in follows its manifest, so a later change (LoadOnetime's) finds it.
+                Path = newFilePath;
+                TogetherStartup = status;
                 return true;
             });
         }

@@ -214,6 +214,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
             await GlobalConfig.SystemSetting.UpdateToJsonConfigurationFileAsync();
             GlobalConfig.IConfiguration.Reload();
             App.RegistWakeHotkey();
+            App.RegistAutostart();
             Hook?.Stop();
         }
     }
