@@ -73,7 +73,12 @@ namespace CALVADOR.Plugin.Tools
                 return;
             }
             // The mutex is owned by this process until the application stops running.
-            mutex = new Mutex(true, GlobalMutexName);
+            mutex = new Mutex(true, GlobalMutexName, out bool createdNew);
+            // Another instance created it between the check above and this line.
+            if (!createdNew)
+            {
+                return;
+            }
 
             App application = new App();
             application.InitApplication();

@@ -24,7 +24,7 @@ namespace CALVADOR.Plugin.Tools.Tests
             listener.Start();
             GlobalConfig.SystemSetting = new SystemSetting { RemoteApi = $"http://127.0.0.1:{port}/api/" };
 
-            var request = HttpUtils.GetAsync<ZHResponse<ExternalToolUpdateLogsDto>>(Apis.GetLastVersionForTool);
+            var request = HttpUtils.GetAsync<ZHResponse<ExternalToolUpdateLogsDto>>(Apis.GetLastVersionForTool, new { name = "a b&c#中" });
             var context = await listener.GetContextAsync();
             var body = Encoding.UTF8.GetBytes("{\"ErrorCode\":0,\"Data\":{\"Version\":\"1.2.3\",\"FilePath\":\"x.zip\"}}");
             context.Response.OutputStream.Write(body, 0, body.Length);
@@ -32,6 +32,7 @@ namespace CALVADOR.Plugin.Tools.Tests
             var response = await request;
 
             Assert.Equal("/api/tool/last-version", context.Request.Url.AbsolutePath);
+            Assert.Equal("a b&c#中", context.Request.QueryString["name"]);
             Assert.Equal("1.2.3", response.Data.Version);
             Assert.Equal("x.zip", response.Data.FilePath);
         }

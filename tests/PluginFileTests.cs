@@ -72,6 +72,9 @@ namespace CALVADOR.Plugin.Tools.Tests
             Assert.Equal(new[] { Path.Combine(temp.Root, "2020", "A.dll") }, AddinHelper.GetAssemblyByAddin(hidden));
             Assert.Equal(Path.Combine(temp.Root, "Lib", "B.dll"), AddinHelper.VirtualToAbsolutePath(hidden, "../Lib/B.dll"));
             Assert.Equal(Path.Combine(temp.Root, "2020", "Sub", "C.dll"), AddinHelper.VirtualToAbsolutePath(hidden, "./Sub/C.dll"));
+            var dotFolder = Task.Run(() => AddinHelper.VirtualToAbsolutePath(hidden, "./.hidden/D.dll"));
+            Assert.True(dotFolder.Wait(5000));
+            Assert.Equal(Path.Combine(temp.Root, "2020", ".hidden", "D.dll"), dotFolder.Result);
             Assert.Empty(AddinHelper.GetAssemblyByAddin(Path.Combine(temp.Root, "none.addin")));
         }
 

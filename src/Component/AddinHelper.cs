@@ -252,7 +252,7 @@ namespace CALVADOR.Plugin.Tools.Component
             {
                 if (File.Exists(fullFileName))
                 {
-                    var reader = new StreamReader(fullFileName);
+                    using var reader = new StreamReader(fullFileName);
                     var value = new XmlDocument();
                     value.Load(reader);
                     var nodes = value.GetElementsByTagName("Assembly");
@@ -296,7 +296,7 @@ namespace CALVADOR.Plugin.Tools.Component
 
             var stringBuilder = new StringBuilder(path);
             // Strips each leading ".\" and climbs one directory for each leading "..\". Either
-            // separator is accepted.
+            // separator is accepted; any other leading dot, as in ".hidden\", is kept.
             do
             {
                 var str = stringBuilder.ToString();
@@ -310,6 +310,10 @@ namespace CALVADOR.Plugin.Tools.Component
                 {
                     stringBuilder = stringBuilder.Remove(0, 3);
                     directoryInfo = directoryInfo.Parent;
+                }
+                else
+                {
+                    break;
                 }
             } while (stringBuilder.ToString().StartsWith("."));
 

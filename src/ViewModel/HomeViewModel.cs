@@ -103,8 +103,8 @@ namespace CALVADOR.Plugin.Tools.ViewModel
             get { return _language; }
             set
             {
-                OnPropertyChanged(nameof(Language));
                 _language = value;
+                OnPropertyChanged(nameof(Language));
             }
         }
         /// <summary>
@@ -156,7 +156,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
                 if (MessageBox.Show($"发现新版本：v{result.Data.Version}，是否更新？", "版本更新", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                 {
                     var filePath = await DownLoadApplication(result?.Data.FilePath, System.IO.Directory.GetCurrentDirectory());
-                    if (MessageBox.Show("下载完成，重启完成更新", "安装", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                    if (filePath != null && MessageBox.Show("下载完成，重启完成更新", "安装", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                     {
                         App.IsClosed = true;
                         var outputPath = System.IO.Directory.GetCurrentDirectory();
@@ -186,7 +186,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
         {
             var logs = (await App.GetApplicationInfoAsync()).Logs;
             var item = logs?.OrderByDescending(x => x.CreatedTime).FirstOrDefault();
-            var newVersion = new Version(item?.Version);
+            Version.TryParse(item?.Version, out var newVersion);
             var distVersion = App.GetVersionFromRegistry();
             var pkgVersion = App.GetVersionFromLocal();
             var message = string.Empty;
@@ -236,7 +236,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
             }
             try
             {
-                WebResponse response = await request.GetResponseAsync();
+                using WebResponse response = await request.GetResponseAsync();
                 var total = (int)response.ContentLength;
                 Dispatcher.Invoke(() =>
                 {
@@ -272,6 +272,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
                     respStream.Dispose();
                 downProgressBar.Close();
                 MessageBox.Show(ex.Message);
+                return null;
             }
             return savePath;
         }

@@ -168,9 +168,9 @@ namespace CALVADOR.Plugin.Tools.ViewModel
         /// <returns></returns>
         public IntPtr Proc(int code, IntPtr wparam, IntPtr lparam)
         {
-            // 0x100 is WM_KEYDOWN. Negative codes are not processed, and key-up events are
-            // ignored.
-            if (code >= 0 && (int)wparam == 0x100)
+            // 0x100 is WM_KEYDOWN and 0x104 WM_SYSKEYDOWN (F10, or a key with Alt held).
+            // Negative codes are not processed, and key-up events are ignored.
+            if (code >= 0 && ((int)wparam == 0x100 || (int)wparam == 0x104))
             {
                 KeyboardHookStruct keyBoardHookStruct = (KeyboardHookStruct)Marshal.PtrToStructure(lparam, typeof(KeyboardHookStruct));
                 var sb = new StringBuilder(225);

@@ -14,6 +14,7 @@ namespace CALVADOR.Plugin.Tools.Views {
     using CALVADOR.Plugin.Tools.Component;
     using Newtonsoft.Json.Linq;
     using System.Windows.Media.Animation;
+    using System.Threading.Tasks;
     using CALVADOR.Plugin.Tools.Model;
 
     /// <summary>
@@ -46,6 +47,7 @@ namespace CALVADOR.Plugin.Tools.Views {
 
         protected override void OnSourceInitialized(EventArgs e)
         {
+            base.OnSourceInitialized(e);
             App.RegistWakeHotkey();
         }
 
@@ -97,13 +99,16 @@ namespace CALVADOR.Plugin.Tools.Views {
         /// Writes the chosen version and language to the settings file, and disposes the tray icon
         /// only after that write finishes.
         /// </summary>
-        protected async override void OnClosed(EventArgs e)
+        protected override void OnClosed(EventArgs e)
         {
             var model = this.DataContext as HomeViewModel;
             GlobalConfig.SystemSetting.SelectedRevitVersion = model.SelectedRevitVersion;
             GlobalConfig.SystemSetting.Language = model.Language;
-            await GlobalConfig.SystemSetting.UpdateToJsonConfigurationFileAsync();
+            // Waited for here: once the window has closed, the application shuts down and a
+            // continuation on its dispatcher might never run.
+            Task.Run(() => GlobalConfig.SystemSetting.UpdateToJsonConfigurationFileAsync()).Wait();
             NotifyIcon.Dispose();
+            base.OnClosed(e);
         }
     }
 }

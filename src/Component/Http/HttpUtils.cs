@@ -116,9 +116,9 @@ namespace CALVADOR.Plugin.Tools.Component.Http
             var result = new StringBuilder("?");
             foreach (var pair in directory)
             {
-                // Values are appended as given. For example, {id=3, name=a} becomes
-                // "?id=3&name=a".
-                result.Append(pair.Key + "=" + pair.Value + "&");
+                // Keys and values are URL-encoded. For example, {id=3, name=a b} becomes
+                // "?id=3&name=a+b".
+                result.Append(WebUtility.UrlEncode(pair.Key) + "=" + WebUtility.UrlEncode(pair.Value) + "&");
             }
 
             return result.ToString().TrimEnd('&');
@@ -154,9 +154,9 @@ namespace CALVADOR.Plugin.Tools.Component.Http
         /// <param name="url">url</param>
         private static void SplicingUrl(ref string url)
         {
-            // Any url containing "http" anywhere is left as is. Others get RemoteApi prepended
+            // An absolute http or https url is left as is. Others get RemoteApi prepended
             // with exactly one slash between, so "base/" plus "/plugins" gives "base/plugins".
-            if (!url.Contains("http"))
+            if (!url.StartsWith("http://") && !url.StartsWith("https://"))
             {
                 url = $"{GlobalConfig.SystemSetting.RemoteApi.TrimEnd('/')}/{url.TrimStart('/')}";
             }
