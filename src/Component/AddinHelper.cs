@@ -87,12 +87,10 @@ namespace CALVADOR.Plugin.Tools.Component
             // The path relative to the year folder starts with "\ZH临时隐藏" only when the hidden
             // folder sits directly under the year folder. Such manifests get TogetherStartup
             // false.
-            return list.Select(path => new {name = Path.GetFileName(path), path})
-                .Select(a => new {bt = a, str = a.path.Remove(0, addinsPath.Length)})
-                .Select(a => new {bt = a, togetherStartup = !a.str.StartsWith("\\ZH临时隐藏")})
-                .Select(a => new Addin()
+            return list.Select(path => new Addin()
                 {
-                    Name = a.bt.bt.name, Path = a.bt.bt.path, TogetherStartup = a.togetherStartup, Year = version,
+                    Name = Path.GetFileName(path), Path = path,
+                    TogetherStartup = !path.Remove(0, addinsPath.Length).StartsWith("\\ZH临时隐藏"), Year = version,
                     Type = PluginType.Addin
                 });
         }
@@ -119,14 +117,10 @@ namespace CALVADOR.Plugin.Tools.Component
 
             // Here disabled means the manifest's own folder is named ZH临时隐藏, not the position of
             // that folder relative to the year folder.
-            return list.Select(path => new {name = Path.GetFileName(path), path})
-                .Select(a => new
+            return list.Select(path => new Addin()
                 {
-                    bt = a,
-                    togetherStartup = (new DirectoryInfo(Path.GetDirectoryName(a.path)))?.Name != "ZH临时隐藏"
-                }).Select(a => new Addin()
-                {
-                    Name = a.bt.name, Path = a.bt.path, TogetherStartup = a.togetherStartup, Year = version,
+                    Name = Path.GetFileName(path), Path = path,
+                    TogetherStartup = new DirectoryInfo(Path.GetDirectoryName(path)).Name != "ZH临时隐藏", Year = version,
                     Type = PluginType.Addin
                 });
         }
@@ -145,11 +139,11 @@ namespace CALVADOR.Plugin.Tools.Component
                 // PackageContents.*.
                 var dirs = Directory.GetDirectories(ApplicationPluginsPath, "*")
                     .Where(x => Directory.GetFiles(x, "PackageContents.xml").Union(Directory.GetFiles(x, "*.hide"))
-                        .Any()).Where(x => PackageContents(Directory.GetFiles(x, "PackageContents.*")
+                        .Any()).Where(x => IsRevitPackage(Directory.GetFiles(x, "PackageContents.*")
                         .FirstOrDefault()))
                     .Select(x => new FolderPlugin()
                     {
-                        Name = new DirectoryInfo(x)?.Name, Path = x,
+                        Name = new DirectoryInfo(x).Name, Path = x,
                         TogetherStartup = !Directory.GetFiles(x, "*.hide").Any(), Type = PluginType.Folder
                     });
                 folderPlugins.AddRange(dirs);
@@ -167,13 +161,13 @@ namespace CALVADOR.Plugin.Tools.Component
         {
             // Unlike the folder case of UpdateAddins, this renames .hide and .addin files in every
             // subfolder of the bundle.
-            var formStr = isEnable ? ".hide" : ".addin";
+            var fromStr = isEnable ? ".hide" : ".addin";
             var toStr = isEnable ? ".addin" : ".hide";
-            var xmlFiles = Directory.GetFiles(dirName, "*" + formStr, SearchOption.AllDirectories);
+            var xmlFiles = Directory.GetFiles(dirName, "*" + fromStr, SearchOption.AllDirectories);
             foreach (var xmlFile in xmlFiles)
             {
                 var fileInfo = new FileInfo(xmlFile);
-                fileInfo.MoveTo(Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Replace(formStr, toStr) ?? ""));
+                fileInfo.MoveTo(Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Replace(fromStr, toStr) ?? ""));
             }
         }
 
@@ -188,14 +182,14 @@ namespace CALVADOR.Plugin.Tools.Component
             {
                 case PluginType.Addin:
                 {
-                    var str = isEnable ? "" : "ZH临时隐藏";
+                    var folderName = isEnable ? "" : "ZH临时隐藏";
                     foreach (var addin in addins)
                     {
                         var file = new FileInfo(addin);
                         // Removing the hidden folder name yields the year folder. Combining it
                         // with "" targets that folder (enable), and combining it with the hidden
                         // name targets its hidden subfolder (disable).
-                        var targetPath = Path.Combine(file.DirectoryName.Replace("ZH临时隐藏", ""), str);
+                        var targetPath = Path.Combine(file.DirectoryName.Replace("ZH临时隐藏", ""), folderName);
                         if (targetPath != file.FullName)
                         {
                             if (!Directory.Exists(targetPath))
@@ -253,9 +247,9 @@ namespace CALVADOR.Plugin.Tools.Component
                 if (File.Exists(fullFileName))
                 {
                     using var reader = new StreamReader(fullFileName);
-                    var value = new XmlDocument();
-                    value.Load(reader);
-                    var nodes = value.GetElementsByTagName("Assembly");
+                    var xmlDocument = new XmlDocument();
+                    xmlDocument.Load(reader);
+                    var nodes = xmlDocument.GetElementsByTagName("Assembly");
                     foreach (XmlNode node in nodes)
                     {
                         // A value containing the volume separator, such as "C:", is taken as
@@ -387,11 +381,10 @@ namespace CALVADOR.Plugin.Tools.Component
                         {
                             using (var reader = new StreamReader(xmlFile))
                             {
-                                var value = new XmlDocument();
-                                value.Load(reader);
-                                foreach (var item1 in value.GetElementsByTagName("ComponentEntry"))
+                                var xmlDocument = new XmlDocument();
+                                xmlDocument.Load(reader);
+                                foreach (XmlNode node in xmlDocument.GetElementsByTagName("ComponentEntry"))
                                 {
-                                    var node = (XmlNode) item1;
                                     var name = node.Attributes["ModuleName"].Value;
                                     // Each ModuleName is resolved against the package file, then
                                     // read as a manifest for its Assembly entries.
@@ -482,15 +475,15 @@ namespace CALVADOR.Plugin.Tools.Component
         /// True only when the first ApplicationPackage element has AutodeskProduct exactly "Revit".
         /// A null path, unreadable XML, or a missing element or attribute all give false.
         /// </summary>
-        internal static bool PackageContents(string path)
+        internal static bool IsRevitPackage(string path)
         {
             try
             {
                 using (var reader = new StreamReader(path))
                 {
-                    var value = new XmlDocument();
-                    value.Load(reader);
-                    var att = (value.GetElementsByTagName("ApplicationPackage")[0]).Attributes["AutodeskProduct"];
+                    var xmlDocument = new XmlDocument();
+                    xmlDocument.Load(reader);
+                    var att = xmlDocument.GetElementsByTagName("ApplicationPackage")[0].Attributes["AutodeskProduct"];
                     return att.Value == "Revit";
                 }
             }
