@@ -93,9 +93,9 @@ namespace CALVADOR.Plugin.Tools.Model
             {
                 // Nothing is moved when the manifest names no assembly or any named assembly is
                 // missing. In that case the result is false.
-                var assams = GetAssembly();
+                var assemblies = GetAssembly();
                 //说明：不存在插件下的程序集
-                if (!assams.Any() || assams.Any(x => !File.Exists(x)))
+                if (!assemblies.Any() || assemblies.Any(x => !File.Exists(x)))
                 {
                     return false;
                 }

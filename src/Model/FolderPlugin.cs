@@ -21,11 +21,11 @@ namespace CALVADOR.Plugin.Tools.Model
         public override IEnumerable<string> GetAssembly()
         {
             List<string> results = new List<string>();
-            string[] xmlFile =Directory.GetFiles(base.Path, "PackageContents.xml", SearchOption.TopDirectoryOnly);
-            if(!xmlFile.Any()){
-                xmlFile = Directory.GetFiles(base.Path, "*.hide", SearchOption.TopDirectoryOnly);
+            string[] xmlFiles =Directory.GetFiles(base.Path, "PackageContents.xml", SearchOption.TopDirectoryOnly);
+            if(!xmlFiles.Any()){
+                xmlFiles = Directory.GetFiles(base.Path, "*.hide", SearchOption.TopDirectoryOnly);
             }
-            foreach (string file in xmlFile)
+            foreach (string file in xmlFiles)
             {                    
                 try
                 {
@@ -55,9 +55,9 @@ namespace CALVADOR.Plugin.Tools.Model
         {
             return await Task.Run<bool>(() =>
             {
-                var assams = GetAssembly();
+                var assemblies = GetAssembly();
                 //说明：不存在插件下的程序集
-                if (!assams.Any() || assams.Any(x => !File.Exists(x)))
+                if (!assemblies.Any() || assemblies.Any(x => !File.Exists(x)))
                 {
                     return false;
                 }
@@ -65,11 +65,11 @@ namespace CALVADOR.Plugin.Tools.Model
                 // matching file in the top folder is renamed, not just the package file.
                 var oldExtension = status ? ".hide" : ".xml";
                 var newExtension = status ? ".xml" : ".hide";
-                foreach (var fileInfo in Directory.GetFiles(Path, "*" + oldExtension, SearchOption.TopDirectoryOnly))
+                foreach (var file in Directory.GetFiles(Path, "*" + oldExtension, SearchOption.TopDirectoryOnly))
                 {
-                    var fi = new FileInfo(fileInfo);
+                    var fileInfo = new FileInfo(file);
                     // For example, "PackageContents.xml" becomes "PackageContents.hide".
-                    fi.MoveTo(System.IO.Path.Combine(fi.DirectoryName, fi.Name.Replace(oldExtension, newExtension) ?? ""));
+                    fileInfo.MoveTo(System.IO.Path.Combine(fileInfo.DirectoryName, fileInfo.Name.Replace(oldExtension, newExtension) ?? ""));
                 }
                 return true;
             });
