@@ -60,8 +60,8 @@ namespace CALVADOR.Plugin.Tools.Extensions
             var objectType = typeof(T);
             // True when the key is null, empty or whitespace. A collection type must always name
             // its section explicitly.
-            var hasKey = string.IsNullOrWhiteSpace(key);
-            if (objectType.GetInterfaces().Contains(typeof(ICollection)) && hasKey)
+            var noKey = string.IsNullOrWhiteSpace(key);
+            if (objectType.GetInterfaces().Contains(typeof(ICollection)) && noKey)
                 throw new Exception($"ICollection 类型必须填Key");
             key = key ?? objectType.GetCustomAttribute<KeyAttribute>()?.Key ?? objectType.Name;
             var sourceCombinationKey = new List<string>();
@@ -94,12 +94,8 @@ namespace CALVADOR.Plugin.Tools.Extensions
                 string currentString = key.Substring(0, indexOf);
                 // Substring keeps the colon, and TrimStart then removes it along with any further
                 // leading colons.
-                string nextString = key.Substring(indexOf, key.Length - indexOf).TrimStart(new char[]
-                {
-                    ':'
-                });
-                JToken jToken2 = jToken[currentString];
-                IConfigurationExtensions.UpdateNode(nextString, jToken2, value);
+                string nextString = key.Substring(indexOf, key.Length - indexOf).TrimStart(':');
+                UpdateNode(nextString, jToken[currentString], value);
                 return;
             }
             jToken[key] = JToken.Parse(JsonConvert.SerializeObject(value));
