@@ -85,7 +85,7 @@ namespace CALVADOR.Plugin.Tools.Component.Http
         /// </summary>
         private static Dictionary<string, string> GetDictionary(object param = null)
         {
-            var directory = new Dictionary<string, string>();
+            var dictionary = new Dictionary<string, string>();
             if (param != null)
             {
                 var type = param.GetType();
@@ -94,27 +94,27 @@ namespace CALVADOR.Plugin.Tools.Component.Http
 
                 foreach (var fieldInfo in fields)
                 {
-                    directory.Add(fieldInfo.Name, Convert.ToString(fieldInfo.GetValue(param)));
+                    dictionary.Add(fieldInfo.Name, Convert.ToString(fieldInfo.GetValue(param)));
                 }
 
                 foreach (var propertyInfo in propertyInfos)
                 {
-                    directory.Add(propertyInfo.Name, Convert.ToString(propertyInfo.GetValue(param)));
+                    dictionary.Add(propertyInfo.Name, Convert.ToString(propertyInfo.GetValue(param)));
                 }
             }
 
-            return directory;
+            return dictionary;
         }
 
-        private static string BuilderParams(Dictionary<string, string> directory = null)
+        private static string BuilderParams(Dictionary<string, string> dictionary = null)
         {
-            if (directory == null)
+            if (dictionary == null)
             {
                 return string.Empty;
             }
 
             var result = new StringBuilder("?");
-            foreach (var pair in directory)
+            foreach (var pair in dictionary)
             {
                 // Keys and values are URL-encoded. For example, {id=3, name=a b} becomes
                 // "?id=3&name=a+b".
@@ -138,7 +138,7 @@ namespace CALVADOR.Plugin.Tools.Component.Http
             httpWebRequest.ContentType = "application/json";
             string body = string.Empty;
             // A non-success status code throws a WebException here.
-            System.Net.WebResponse webResponse = httpWebRequest.GetResponse();
+            WebResponse webResponse = httpWebRequest.GetResponse();
             using (var streamReader = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8))
             {
                 body = streamReader.ReadToEnd();
