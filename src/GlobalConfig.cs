@@ -91,12 +91,12 @@ namespace CALVADOR.Plugin.Tools
             addinToView.RemoveAll(x => x.ShouldHasAddins.Except(x.Addins.Select(a => a.IgnoreSpecialCharName)).Any());
 
             // 显示不在分组中的插件
-            List<Addin> list = commonAddins.Except(addinToView.SelectMany(x => x.Addins)).ToList();
+            List<Addin> ungroupedAddins = commonAddins.Except(addinToView.SelectMany(x => x.Addins)).ToList();
             // Add-ins named in an unnamed entry are never shown as single rows.
             var hidePlugins = PluginNameFromApi.Where(x => x.PluginName == null);
-            var none = list.Where(x => !hidePlugins.Any(h => h.Addins.Contains(x.IgnoreSpecialCharName))).ToList();
+            var singleAddins = ungroupedAddins.Where(x => !hidePlugins.Any(h => h.Addins.Contains(x.IgnoreSpecialCharName))).ToList();
             // A group counts as checked if any of its add-ins starts together with Revit.
-            var item1 = addinToView.Select(x => new ListViewPlugins
+            var groupRows = addinToView.Select(x => new ListViewPlugins
             {
                 PluginName = x.PluginName,
                 Paths = x.Addins.Select(a => a.Path),
@@ -107,7 +107,7 @@ namespace CALVADOR.Plugin.Tools
 
             // Every add-in left outside the groups and hide lists gets its own row, named after
             // itself.
-            var item2 = none.Select(x =>
+            var singleRows = singleAddins.Select(x =>
             {
                 var mergeDto = new ListViewPlugins();
                 mergeDto.PluginName = x.Name;
@@ -120,7 +120,7 @@ namespace CALVADOR.Plugin.Tools
 
             // The sort is stable, so groups still come before single rows within each checked
             // state.
-            return item1.Union(item2).OrderByDescending(x => x.IsChecked);
+            return groupRows.Union(singleRows).OrderByDescending(x => x.IsChecked);
         }
 
         /// <summary>
@@ -131,12 +131,12 @@ namespace CALVADOR.Plugin.Tools
         {
             // Runs one merge per installed product. Two products with the same year each add their
             // own rows.
-            var year = Revits.Select(x => x.GetYear());
+            var years = Revits.Select(x => x.GetYear());
 
             List<ListViewPlugins> plugins = new List<ListViewPlugins>();
-            foreach (var item in year)
+            foreach (var year in years)
             {
-                plugins.AddRange(MergePlugins(item));
+                plugins.AddRange(MergePlugins(year));
             }
 
             // Checked rows come first across all years. Year order is kept within each state.
