@@ -412,22 +412,22 @@ namespace CALVADOR.Plugin.Tools.ViewModel
             if (Directory.Exists(userAddinHidePath))
                 addins.AddRange(Directory.GetFiles(userAddinHidePath, "*.addin", SearchOption.TopDirectoryOnly));
             addins.RemoveAll(x => Path.GetFileName(x).Contains("Autodesk"));
-            var list = new List<string>();
+            var invalidAddins = new List<string>();
             foreach (var item in addins)
             {
                 if (AddinHelper.GetAssemblyByAddin(item).Select(x => !File.Exists(x)).Where(x => x).Any())
                 {
-                    list.Add(item);
+                    invalidAddins.Add(item);
                 }
             }
-            if (list.Any())
+            if (invalidAddins.Any())
             {
-                var delNames = list.Select(x => Path.GetFileName(x));
+                var delNames = invalidAddins.Select(x => Path.GetFileName(x));
                 var content = string.Join("\n", delNames);
                 var res = MessageBox.Show($"检查到无效的文件，是否需要清除？\n{content}", "提示", MessageBoxButton.YesNo);
                 if (res == MessageBoxResult.Yes)
                 {
-                    AddinHelper.DeletePlugin(list);
+                    AddinHelper.DeletePlugin(invalidAddins);
                 }
             }
             try
@@ -527,9 +527,9 @@ namespace CALVADOR.Plugin.Tools.ViewModel
             Dispatcher.Invoke(() =>
             {
                 //当对某个版本新建或重命名.addin配置文件时，将其移入临时隐藏文件夹
-                var path = (sender as FileSystemWatcher);
+                var watcher = sender as FileSystemWatcher;
                 var year = string.Empty;
-                if (path.Path == AddinHelper.AddinsPath || path.Path == AddinHelper.UsersAddinsPath)
+                if (watcher.Path == AddinHelper.AddinsPath || watcher.Path == AddinHelper.UsersAddinsPath)
                 {
                     int i = 0;
                     string dirName = e.Name;
@@ -544,21 +544,13 @@ namespace CALVADOR.Plugin.Tools.ViewModel
                     }
                     if (e.ChangeType == WatcherChangeTypes.Created || e.ChangeType == WatcherChangeTypes.Renamed)
                     {
-                        FileInfo file = null;
-                        if (e.ChangeType == WatcherChangeTypes.Renamed)
-                        {
-                            file = new FileInfo((e as RenamedEventArgs).FullPath);
-                        }
-                        else
-                        {
-                            file = new FileInfo(e.FullPath);
-                        }
+                        var file = new FileInfo(e.FullPath);
                         if (!file.Extension.Equals(".addin"))
                         {
                             return;
                         }
                         if (!GlobalConfig.Addins.Union(GlobalConfig.UserAddins).Any(x => x.Path == file.FullName)
-                            && file.Directory.Parent.FullName == path.Path)
+                            && file.Directory.Parent.FullName == watcher.Path)
                         {
                             try
                             {
