@@ -21,7 +21,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
         {
             // Only key names in this list are accepted from the keyboard hook. The name is
             // upper-cased before the lookup, so entries must stay upper case.
-            CanSetupKy = new List<string>()
+            CanSetupKeys = new List<string>()
              {
                     "Q" ,
                    "W" ,
@@ -131,7 +131,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
         /// 快捷键
         /// </summary>
         public int ScanCode { get => GlobalConfig.SystemSetting.WakeHotKey.VirtualKeyScanCode; set {
-                GlobalConfig.SystemSetting.WakeHotKey.VirtualKeyScanCode = value; ;
+                GlobalConfig.SystemSetting.WakeHotKey.VirtualKeyScanCode = value;
                 OnPropertyChanged("ScanCode");
             } 
         }
@@ -146,7 +146,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
         /// <summary>
         /// 能自己设置的快捷键
         /// </summary>
-        public List<string> CanSetupKy;
+        public List<string> CanSetupKeys;
         /// <summary>
         /// 辅助键
         /// </summary>
@@ -181,7 +181,7 @@ namespace CALVADOR.Plugin.Tools.ViewModel
                     // Removes side and keypad prefixes, so "Left Shift" becomes "Shift" before the
                     // allow-list check.
                     string keyWord = Regex.Replace(sb.ToString(), @"^(Right|Left|Num)", "").Trim();
-                    if (CanSetupKy.Contains(keyWord.ToUpper()))
+                    if (CanSetupKeys.Contains(keyWord.ToUpper()))
                     {
                         SwiftKey = keyWord;
                         ScanCode = keyBoardHookStruct.scanCode;
