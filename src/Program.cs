@@ -50,7 +50,7 @@ namespace CALVADOR.Plugin.Tools
                 processStartInfo.Verb = "runas";
                 // Passed back through InitArgs, so count:1 becomes a string and Convert.ToInt64
                 // parses it.
-                processStartInfo.Arguments = $"type:code count:{count = count + 1}";
+                processStartInfo.Arguments = $"type:code count:{count + 1}";
                 try
                 {
                     Process.Start(processStartInfo);
