@@ -72,7 +72,7 @@ namespace CALVADOR.Plugin.Tools.Component
             var list = new List<string>();
             if (Directory.Exists(addinsPath))
             {
-                var strings = Directory.GetFiles(addinsPath, "*.addin", SearchOption.AllDirectories)
+                var addinFiles = Directory.GetFiles(addinsPath, "*.addin", SearchOption.AllDirectories)
                     .Where(x =>
                     {
                         var parent = new DirectoryInfo(Path.GetDirectoryName(x) ?? string.Empty);
@@ -80,7 +80,7 @@ namespace CALVADOR.Plugin.Tools.Component
                         // at any depth, are listed.
                         return parent.Name == "ZH临时隐藏" || parent.FullName == addinsPath;
                     });
-                list.AddRange(strings);
+                list.AddRange(addinFiles);
             }
 
 
@@ -106,13 +106,13 @@ namespace CALVADOR.Plugin.Tools.Component
             var list = new List<string>();
             if (Directory.Exists(userAddinsPath))
             {
-                var strings = Directory.GetFiles(userAddinsPath, "*.addin", SearchOption.AllDirectories)
+                var addinFiles = Directory.GetFiles(userAddinsPath, "*.addin", SearchOption.AllDirectories)
                     .Where(x =>
                     {
                         var parent = new DirectoryInfo(Path.GetDirectoryName(x) ?? string.Empty);
                         return parent.Name == "ZH临时隐藏" || parent.FullName == userAddinsPath;
                     });
-                list.AddRange(strings);
+                list.AddRange(addinFiles);
             }
 
             // Here disabled means the manifest's own folder is named ZH临时隐藏, not the position of
@@ -350,14 +350,14 @@ namespace CALVADOR.Plugin.Tools.Component
                     {
                         // This query is lazy. Any, All and AddRange each run it again, so the
                         // manifest is read more than once.
-                        var enumerable = GetAssemblyByAddin(path).Select(x =>
+                        var assemblyExists = GetAssemblyByAddin(path).Select(x =>
                             !string.IsNullOrWhiteSpace(x) && File.Exists(x));
                         // A manifest counts as present only if it names at least one assembly and
                         // every one of them exists. A manifest that names none goes to
                         // notExistPath.
-                        if (enumerable.Any() && enumerable.All(x => x))
+                        if (assemblyExists.Any() && assemblyExists.All(x => x))
                         {
-                            bools.AddRange(enumerable);
+                            bools.AddRange(assemblyExists);
                             continue;
                         }
 
@@ -388,11 +388,11 @@ namespace CALVADOR.Plugin.Tools.Component
                                     var name = node.Attributes["ModuleName"].Value;
                                     // Each ModuleName is resolved against the package file, then
                                     // read as a manifest for its Assembly entries.
-                                    var enumerable = GetAssemblyByAddin(VirtualToAbsolutePath(xmlFile, name))
+                                    var assemblyExists = GetAssemblyByAddin(VirtualToAbsolutePath(xmlFile, name))
                                         .Select(x => !string.IsNullOrWhiteSpace(x) && File.Exists(x));
-                                    if (enumerable.Any() && enumerable.All(x => x))
+                                    if (assemblyExists.Any() && assemblyExists.All(x => x))
                                     {
-                                        bools.AddRange(enumerable);
+                                        bools.AddRange(assemblyExists);
                                         continue;
                                     }
 
